@@ -1,0 +1,25 @@
+/*
+ * Applies all Harmony patches in this assembly at game startup; any exception is swallowed, and
+ * the game then runs unpatched.
+ */
+using HarmonyLib;
+using Verse;
+
+namespace TradeCaravanSpot
+{
+    [StaticConstructorOnStartup]
+    public static class ModStartup
+    {
+        static ModStartup()
+        {
+            try
+            {
+                new Harmony("quavero.tradecaravanspot").PatchAll();
+            }
+            catch
+            {
+                // Startup integration stays best effort if RimWorld changes around us.
+            }
+        }
+    }
+}
