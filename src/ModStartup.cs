@@ -1,5 +1,5 @@
 /*
- * Applies all Harmony patches in this assembly at game startup; any exception is swallowed, and
+ * Applies all Harmony patches in this assembly at game startup; any exception is logged, and
  * the game then runs unpatched.
  */
 using HarmonyLib;
@@ -16,9 +16,10 @@ namespace TradeCaravanSpot
             {
                 new Harmony("quavero.tradecaravanspot").PatchAll();
             }
-            catch
+            catch (System.Exception exception)
             {
                 // Startup integration stays best effort if RimWorld changes around us.
+                Log.Error("TradeCaravanSpot: " + exception);
             }
         }
     }

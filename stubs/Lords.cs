@@ -1,7 +1,7 @@
 /*
  * Stand-in for RimWorld, not the game: the player's faction and forbidding, the trade caravan's
- * job whose graph starts at its gathering spot, and lords that own pawns and are
- * made the way the game makes them, which builds the job's graph.
+ * job whose graph starts at its gathering spot, and lords that own pawns, made as the game
+ * makes them, which builds the job's graph.
  */
 using System.Collections.Generic;
 using Verse;
@@ -76,9 +76,6 @@ namespace Verse.AI.Group
 
     public static class LordMaker
     {
-        /// <summary>
-        /// The lord owns its pawns and knows its map before the job's graph is built.
-        /// </summary>
         public static Lord MakeNewLord(LordJob lordJob, Map map, IEnumerable<Pawn> startingPawns)
         {
             Lord lord = new Lord { lordManager = map.lordManager };

@@ -1,7 +1,7 @@
 /*
  * Stand-in for RimWorld, not the game: defs, things and how they are made, spawned and destroyed,
- * the map tool base class, and the UI calls: DrawFieldEdges records its cells, MouseCell returns
- * the cell the host set.
+ * the map tool base class, Log, and the UI calls: DrawFieldEdges records its cells, MouseCell
+ * returns the cell the host set.
  */
 using System;
 using System.Collections.Generic;
@@ -142,6 +142,14 @@ namespace Verse
         public static implicit operator AcceptanceReport(string reason)
         {
             return new AcceptanceReport { Reason = reason };
+        }
+    }
+
+    public static class Log
+    {
+        public static void Error(string text)
+        {
+            Console.Error.WriteLine(text);
         }
     }
 
